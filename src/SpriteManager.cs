@@ -729,7 +729,7 @@ public class SpriteManager : MonoBehaviour
 			}
 			else if(!menuReturned)
 			{
-				guiControllerScript.powersEnabled = !guiControllerScript.powersEnabled;
+				guiControllerScript.PowersSpecialEnabled = !guiControllerScript.PowersSpecialEnabled;
 				guiControllerScript.enablePowersGUI(null);
 				menuShaked = true;
 				menuReturned = true;

@@ -126,6 +126,7 @@ public class TouchArea : MonoBehaviour {
 							{
 								spriteManager.externAddAnim(behaviours[i].anim, isPlayingLoopIdle);
 								touchManager.setNewTouchType(TouchType.SIMPLE_UP);
+								hasDown = false;
 							}
 							else if(hasDown && timerUp + Time.deltaTime > timeAllowedBeforeUp)
 							{
