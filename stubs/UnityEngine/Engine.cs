@@ -32,11 +32,6 @@ namespace UnityEngine
 		{
 			return (float)Math.Sqrt((a - b).sqrMagnitude);
 		}
-
-		public override string ToString()
-		{
-			return "(" + x + ", " + y + ", " + z + ")";
-		}
 	}
 
 	public static class Mathf
