@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -40,6 +41,7 @@ public class BlowDetector : MonoBehaviour
 	
 	List<float> dbValues; 
 	List<float> pitchValues;
+	bool micStarting;
 
 	public void Start()
 	{
@@ -51,13 +53,13 @@ public class BlowDetector : MonoBehaviour
 		dbValues = new List<float>(); 
 		pitchValues = new List<float>(); 
 		
-		StartMicListener(); 
+		StartCoroutine(StartMicListener()); 
 	} 
 	
 	public void Update()
 	{
-		if (!audio.isPlaying) 
-			StartMicListener(); 
+		if (!audio.isPlaying && !micStarting) 
+			StartCoroutine(StartMicListener()); 
 		
 		AnalyzeSound();
 		DeriveBlow(); 
@@ -67,12 +69,15 @@ public class BlowDetector : MonoBehaviour
 	} 
 	
 	
-	void StartMicListener() 
+	IEnumerator StartMicListener() 
 	{
+		micStarting = true;
 		audio.clip = Microphone.Start(string.Empty, true, 999, FREQUENCY); 
 		
-		while (!(Microphone.GetPosition(string.Empty) > 0)){} audio.Play(); 
-	 
+		while (!(Microphone.GetPosition(string.Empty) > 0))
+			yield return 0;
+		audio.Play(); 
+		micStarting = false;
 	} 
 	
 	void AnalyzeSound() 

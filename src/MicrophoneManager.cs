@@ -55,6 +55,7 @@ public class MicrophoneManager : MonoBehaviour {
 			StopCoroutine("StartMicDetector");
 			audioSource.Stop();
 			playAudioSource.Stop();
+			Microphone.End(string.Empty);
 		}
 		
 		spriteManager.SendMessage("micEnabled", micEnabled);
@@ -153,7 +154,8 @@ public class MicrophoneManager : MonoBehaviour {
 		yield return(new WaitForSeconds(l));
 		
 		playAudioSource.Stop();
-		StartCoroutine("StartMicDetector");
+		if(micEnabled)
+			StartCoroutine("StartMicDetector");
 		startRecord=false;
 		countWeakVolumeFrames=0;
 	}

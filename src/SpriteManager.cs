@@ -259,16 +259,15 @@ public class SpriteManager : MonoBehaviour
 	// add anim methods to play an anim with queue
 	private void addAnim(AnimType animType)
 	{
-		// canPlayAnim stays true only if animType equals every entry of idleClips, so with two or
-		// more different idle entries nothing gets through.
+		// While the pancarte is displayed, only the types listed in idleClips get through.
 		if(pancarteDisplayed)
 		{
-			bool canPlayAnim = true;
+			bool canPlayAnim = false;
 			foreach(AnimType anim in idleClips)
 			{
-				if(animType != anim)
+				if(animType == anim)
 				{
-					canPlayAnim = false;
+					canPlayAnim = true;
 				}
 			}
 			if(!canPlayAnim)

@@ -150,8 +150,10 @@ public class JobTests : SceneTest
 	[Fact]
 	public void BottomDocklet_GoesUpWithAPancarteAndDown()
 	{
+		sprite.idleClips = new[] { AnimType.IDLE, AnimType.IDLESLEEPY };
 		Do("wait 3", "click DockletUp", "wait 1.1");
 		Assert.Matches("pancarte=Carton_(Cancan|Gorille|Tyrolien) ", Scene.Status());
+		Assert.Contains("movie: clips/IDLE.ogv", Printed("wait 1.1"));
 		Assert.Equal(0f, gui.botDockletTween.transform.localPosition.y);
 		Do("click DockletDown", "wait 1.1");
 		Assert.Contains("pancarte=-", Scene.Status());
@@ -237,6 +239,9 @@ public class JobTests : SceneTest
 		Do("click ListenRepeat", "wait 0.1");
 		Assert.False(microphone.isMicEnabled());
 		Assert.Equal(AnimType.IDLE, Clip);
+		Assert.False(Microphone.IsRecording(string.Empty));
+		Do("click ListenRepeat", "mic " + Tone(), "wait 3.5", "click ListenRepeat", "wait 5");
+		Assert.False(Microphone.IsRecording(string.Empty));
 	}
 
 	[Fact]
