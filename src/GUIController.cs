@@ -134,7 +134,7 @@ public class GUIController : MonoBehaviour {
 				powersSpecialEnabled = false;
 				objectPanel.SetActive(powersObjectsEnabled);
 				objectPanel.transform.localPosition = Vector3.zero;
-				specialPanel.transform.localPosition = new Vector3(3000f, 0f, 0f);
+				specialPanel.transform.localPosition = new Vector3(1500f, 0f, 0f);
 			}
 		}
 		

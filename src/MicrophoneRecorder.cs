@@ -25,7 +25,7 @@ public class MicrophoneRecorder : MonoBehaviour
 
 	void Update()
 	{
-		if(!isRecorded)
+		if(!isRecorded && c != null)
 		{
 		// pos keeps the furthest write position so Recorded sizes the array to what was captured.
 		if (Microphone.GetPosition(null) > pos) 

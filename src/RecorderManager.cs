@@ -20,6 +20,12 @@ public class RecorderManager : MonoBehaviour
 		AudioRecorderManager.audioRecorderDidFinish += audioRecorderDidFinish;
 		AudioRecorderManager.audioRecorderFailed += audioRecorderFailed;
 	}
+	
+	void OnDestroy()
+	{
+		AudioRecorderManager.audioRecorderDidFinish -= audioRecorderDidFinish;
+		AudioRecorderManager.audioRecorderFailed -= audioRecorderFailed;
+	}
 
 	public void audioRecorderDidFinish( string filePath )
 	{
@@ -38,7 +44,7 @@ public class RecorderManager : MonoBehaviour
 	
     public void onError( string error )
     {
-		return;
+		onSuccess(null);
 	}
 	
     public void onSuccess( AudioClip clip )
@@ -69,7 +75,7 @@ public class RecorderManager : MonoBehaviour
 	
 	public void audioRecorderFailed( string error )
 	{
-		return;
+		onSuccess(null);
 	}
 	
 	public void enableMic(bool microEnabled)

@@ -128,7 +128,7 @@ public class TouchArea : MonoBehaviour {
 								touchManager.setNewTouchType(TouchType.SIMPLE_UP);
 								hasDown = false;
 							}
-							else if(hasDown && timerUp + Time.deltaTime > timeAllowedBeforeUp)
+							else if(hasDown && (Time.time - timerUp) > timeAllowedBeforeUp)
 							{
 								hasDown = false;
 								timerUp = -1;
