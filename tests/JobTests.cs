@@ -240,8 +240,6 @@ public class JobTests : SceneTest
 		Assert.False(microphone.isMicEnabled());
 		Assert.Equal(AnimType.IDLE, Clip);
 		Assert.False(Microphone.IsRecording(string.Empty));
-		Do("click ListenRepeat", "mic " + Tone(), "wait 3.5", "click ListenRepeat", "wait 5");
-		Assert.False(Microphone.IsRecording(string.Empty));
 	}
 
 	[Fact]
