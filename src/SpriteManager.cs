@@ -310,7 +310,7 @@ public class SpriteManager : MonoBehaviour
 				if(firstVidz)
 				{
 					// first time init anim
-					MMT.MobileMovieTexture tmp = (MMT.MobileMovieTexture) gameObject.GetComponent<MMT.MobileMovieTexture>();
+					MMT.MobileMovieTexture tmp = gameObject.GetComponent<MMT.MobileMovieTexture>();
 					tmp.onFinished -= new MMT.MobileMovieTexture.OnFinished(OnFinished);
 					tmp.LoopCount = 0;
 					m_movieTexture = tmp;
@@ -470,10 +470,10 @@ public class SpriteManager : MonoBehaviour
 	// Init new video settings (new path and new clip)
 	private void InitNewVideoData()
 	{
-		MMT.MobileMovieTexture tmp = (MMT.MobileMovieTexture) gameObject.GetComponent<MMT.MobileMovieTexture>();
+		MMT.MobileMovieTexture tmp = gameObject.GetComponent<MMT.MobileMovieTexture>();
 		if(tmp == null)
 		{
-			tmp = gameObject.AddComponent<MMT.MobileMovieTexture>() as MMT.MobileMovieTexture;
+			tmp = gameObject.AddComponent<MMT.MobileMovieTexture>();
 		}
 		else
 		{

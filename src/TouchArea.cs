@@ -212,7 +212,7 @@ public class TouchArea : MonoBehaviour {
 					
 					if(hitTouch && hasTouched)
 					{
-						lastDistance += Vector3.Distance(currentPos, (Vector3) Input.mousePosition);
+						lastDistance += Vector3.Distance(currentPos, Input.mousePosition);
 						currentPos = Input.mousePosition;
 						
 						if(lastDistance >= moveOffset)
