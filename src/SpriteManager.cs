@@ -310,10 +310,9 @@ public class SpriteManager : MonoBehaviour
 				if(firstVidz)
 				{
 					// first time init anim
-					MMT.MobileMovieTexture tmp = gameObject.GetComponent<MMT.MobileMovieTexture>();
-					tmp.onFinished -= new MMT.MobileMovieTexture.OnFinished(OnFinished);
-					tmp.LoopCount = 0;
-					m_movieTexture = tmp;
+					m_movieTexture = gameObject.GetComponent<MMT.MobileMovieTexture>();
+					m_movieTexture.onFinished -= new MMT.MobileMovieTexture.OnFinished(OnFinished);
+					m_movieTexture.LoopCount = 0;
 					m_movieTexture.onFinished += new MMT.MobileMovieTexture.OnFinished(OnFinished);
 					firstVidz = false;
 				}
@@ -470,24 +469,23 @@ public class SpriteManager : MonoBehaviour
 	// Init new video settings (new path and new clip)
 	private void InitNewVideoData()
 	{
-		MMT.MobileMovieTexture tmp = gameObject.GetComponent<MMT.MobileMovieTexture>();
-		if(tmp == null)
+		m_movieTexture = gameObject.GetComponent<MMT.MobileMovieTexture>();
+		if(m_movieTexture == null)
 		{
-			tmp = gameObject.AddComponent<MMT.MobileMovieTexture>();
+			m_movieTexture = gameObject.AddComponent<MMT.MobileMovieTexture>();
 		}
 		else
 		{
 			// The handler is removed before the new one is added so one finished video never calls
 			// OnFinished twice.
-			tmp.onFinished -= new MMT.MobileMovieTexture.OnFinished(OnFinished);
+			m_movieTexture.onFinished -= new MMT.MobileMovieTexture.OnFinished(OnFinished);
 		}
-		tmp.Path = currentClip.path;
+		m_movieTexture.Path = currentClip.path;
 		
-		tmp.MovieMaterial = new Material[1] {movieMaterial};
+		m_movieTexture.MovieMaterial = new Material[1] {movieMaterial};
 
-		tmp.PlayAutomatically = false;
-		tmp.LoopCount = 0;
-		m_movieTexture = tmp;
+		m_movieTexture.PlayAutomatically = false;
+		m_movieTexture.LoopCount = 0;
 		m_movieTexture.onFinished += new MMT.MobileMovieTexture.OnFinished(OnFinished);
 		
 		m_movieTexture.Play();
@@ -592,16 +590,12 @@ public class SpriteManager : MonoBehaviour
 		}
 		else if(hasStartedTalking && currentClip.isPhonem)
 		{
-			float rand1 = Random.value;
-			
 			isPlaying = false;
 			
 			// Picks the next mouth shape: A 67.5%, A2 7.5%, I 12.5%, O 12.5%.
-			if(rand1 >= 0.25f)
+			if(Random.value >= 0.25f)
 			{
-				float rand2 = Random.value;
-				
-				if(rand2 >= 0.9f)
+				if(Random.value >= 0.9f)
 				{
 					addAnim(AnimType.PHONEME_A2);
 				}
@@ -612,9 +606,7 @@ public class SpriteManager : MonoBehaviour
 			}
 			else
 			{
-				float rand3 = Random.value;
-				
-				if(rand3 <= 0.5f)
+				if(Random.value <= 0.5f)
 				{
 					addAnim(AnimType.PHONEME_I);
 				}
