@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 public class MicrophoneRecorder : MonoBehaviour
 {
-	AudioClip c;
+	AudioClip clip;
 	int FREQUENCY = 44100;
 	string tekst = "Waiting";
 	float lengthOfRecord;
@@ -17,7 +17,7 @@ public class MicrophoneRecorder : MonoBehaviour
 	IEnumerator Start()
 	{
 		yield return Application.RequestUserAuthorization(UserAuthorization.WebCam | UserAuthorization.Microphone);
-		c = Microphone.Start(null, false, 20, FREQUENCY);
+		clip = Microphone.Start(null, false, 20, FREQUENCY);
 		do {} while (Microphone.GetPosition(null) < 0);
 		tekst = "Recording";
 		lengthOfRecord=0;
@@ -25,7 +25,7 @@ public class MicrophoneRecorder : MonoBehaviour
 
 	void Update()
 	{
-		if(!isRecorded && c != null)
+		if(!isRecorded && clip != null)
 		{
 		// pos keeps the furthest write position so Recorded sizes the array to what was captured.
 		if (Microphone.GetPosition(null) > pos) 
@@ -43,8 +43,8 @@ public class MicrophoneRecorder : MonoBehaviour
 		isRecorded = true;
 		Microphone.End(null);
 		// One float per sample per channel: 18 s at 44100 Hz mono gives 793800.
-		float[] wavData = new float[pos * c.channels];
-		c.GetData(wavData, 0);
+		float[] wavData = new float[pos * clip.channels];
+		clip.GetData(wavData, 0);
 		
 		
 	}

@@ -356,7 +356,7 @@ public class SpriteManager : MonoBehaviour
 	/// Returns false when type is listed in the current clip's unauthorizedInterruptAnims; an empty
 	/// list allows any type.
 	/// </summary>
-	private bool canCurrentAnimBeInterrputed(AnimType type)
+	private bool canCurrentAnimBeInterrupted(AnimType type)
 	{
 		bool canInterrupt = true;
 		
@@ -379,7 +379,7 @@ public class SpriteManager : MonoBehaviour
 	{
 		animTypeToQueue = animType;		
 		
-		if((currentClip.canBeInterrupted && canCurrentAnimBeInterrputed(animTypeToQueue)) || canExecuteAnimation(animTypeToQueue))
+		if((currentClip.canBeInterrupted && canCurrentAnimBeInterrupted(animTypeToQueue)) || canExecuteAnimation(animTypeToQueue))
 		{
 			addAnim(animTypeToQueue);
 			animTypeToQueue = AnimType.NONE;
@@ -422,7 +422,7 @@ public class SpriteManager : MonoBehaviour
 	public bool canExecuteAnimation(AnimType type)
 	{
 		if(type != AnimType.NONE && type != AnimType.VOID && currentClip != null &&
-			currentClip.canBeInterrupted && canCurrentAnimBeInterrputed(type))
+			currentClip.canBeInterrupted && canCurrentAnimBeInterrupted(type))
 		{
 			return true;
 		}
@@ -674,17 +674,17 @@ public class SpriteManager : MonoBehaviour
 		
 		deltaAcceleration = acceleration - lowPassValue;
 		
-		bool hasShooked = deltaAcceleration.sqrMagnitude >= shakeDetectionThreshold;
+		bool hasShaken = deltaAcceleration.sqrMagnitude >= shakeDetectionThreshold;
 		
 		if(shakeUnlocked)
 		{
-			if(!startedToShake && hasShooked)
+			if(!startedToShake && hasShaken)
 			{
 				startedToShake = true;
 				shakeTimer = 0f;
 				addAnim(shakeAnimStart);
 			}
-			else if(startedToShake && hasShooked)
+			else if(startedToShake && hasShaken)
 			{
 				shakeTimer = 0f;
 			}
@@ -705,7 +705,7 @@ public class SpriteManager : MonoBehaviour
 		{
 			// When shaking is locked, the first shake opens the powers menu once per menuShaked
 			// reset.
-			if(hasShooked && !menuShaked)
+			if(hasShaken && !menuShaked)
 			{
 				guiControllerScript.enablePowersGUI(null);
 				menuShaked = true;
