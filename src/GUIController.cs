@@ -198,7 +198,7 @@ public class GUIController : MonoBehaviour {
 			};
 			
 			// The integer upper bound is exclusive, giving 0 to 2, one index per name.
-			int spriteRandomNumber = Random.Range(0, 3);
+			int spriteRandomNumber = Random.Range(0, spritesNames.Length);
 		
 			pancarte.GetComponent<UISprite>().spriteName = spritesNames[spriteRandomNumber];
 		}
