@@ -1,4 +1,4 @@
-// One test a job of JOBS.md, through the scene that the example builds.
+// One test a thing the game does, through the scene that the example builds.
 using System.IO;
 using System.Linq;
 using UnityEngine;
